@@ -129,11 +129,13 @@ namespace MyMonsterMod
 
         /// <summary>
         /// Order matters here. RansomSum, Aggressiveness, PopupDuration and RansomDamage read
-        /// RansomSpawner.gamblingModeEnabled, but ApplyLetsGoGambling sets it further down. Those
-        /// four therefore see the flag as it stood before this call.
+        /// RansomSpawner.gamblingModeEnabled, so ApplyLetsGoGambling sets it before them.
         /// </summary>
         private void ApplyAll()
         {
+            // This is the point where gamblingModeEnabled is set from config. Any apply method
+            // that depends on it reads the current value only if it runs after this line.
+            ApplyLetsGoGambling(LetsGoGambling.Value);
             ApplySpawnFrequency(SpawnFrequency.Value);
             ApplyReactionSpeed(ReactionSpeed.Value);
             ApplyRansomSum(RansomSum.Value);
@@ -144,9 +146,6 @@ namespace MyMonsterMod
             ApplyRansomDamage(RansomDamage.Value);
             ApplyControlHack(ControlHack.Value);
             ApplyAbsoluteRansom(Relapse.Value);
-            // This is the point where gamblingModeEnabled is set from config. Any apply method
-            // that depends on it reads the current value only if it runs after this line.
-            ApplyLetsGoGambling(LetsGoGambling.Value);
             ApplyRedVignette(RedVignette.Value);
             ApplyEdgeNoise(ScreenEdgeNoise.Value);
             ApplyComplexHack(ComplexHack.Value);
