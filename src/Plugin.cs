@@ -48,6 +48,8 @@ namespace MyMonsterMod
                 testGO.AddComponent<RansomSpawner>();
                 testGO.AddComponent<RansomEdgeNoise>();
                 testGO.AddComponent<RansomComplexHack>();
+                testGO.AddComponent<RansomControlHack>();
+                testGO.AddComponent<RansomBehaviour>();
             }
         }
     }
