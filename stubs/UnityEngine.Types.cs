@@ -13,7 +13,6 @@ namespace UnityEngine
         public float sqrMagnitude => x * x + y * y;
         public static Vector2 operator *(Vector2 v, float d) => new Vector2(v.x * d, v.y * d);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
-        public override string ToString() => $"({x:0.##}, {y:0.##})";
     }
 
     public struct Vector3
