@@ -7,11 +7,14 @@ namespace MyMonsterMod
 {
     /// <summary>
     /// Swaps the local player's movement directions and inverts look through binding overrides, and
-    /// removes those overrides again to restore them.
+    /// puts back the overrides they had before to restore them.
     /// </summary>
     public class RansomControlHack : MonoBehaviour
     {
         private bool inverted;
+
+        // The composite parts' override paths from before the swap (a rebind, or null).
+        private readonly Dictionary<int, string> savedOverridePaths = new Dictionary<int, string>();
 
         public void SetInverted(bool value)
         {
@@ -20,16 +23,15 @@ namespace MyMonsterMod
                 return;
             }
 
-            // The flag is stored before the player check, so a call made while no player exists is
-            // recorded but not applied. A later call with the same value then returns early and
-            // does not retry.
-            inverted = value;
-
+            // The flag is stored after the player check, so a call made while no player exists
+            // changes nothing, and a later call with the same value tries again.
             PlayerControllerB player = GameNetworkManager.Instance?.localPlayerController;
             if (player == null || player.playerActions == null)
             {
                 return;
             }
+
+            inverted = value;
 
             InputAction moveAction = InputSystem.actions.FindAction("Move");
             InputAction lookAction = player.playerActions.Movement.Look;
@@ -53,7 +55,8 @@ namespace MyMonsterMod
 
         /// <summary>
         /// Only plain bindings such as stick or look deltas take a processor here. Composite parts
-        /// are left to the path swap. An empty processor string clears the override again.
+        /// are left to the path swap. The override path stays, invertVector2 comes after the
+        /// binding's own processors, and null clears the processor override again.
         /// </summary>
         private void InvertSimpleBindings(InputAction action, bool invert)
         {
@@ -63,7 +66,8 @@ namespace MyMonsterMod
                 {
                     action.ApplyBindingOverride(i, new InputBinding
                     {
-                        overrideProcessors = invert ? "invertVector2" : ""
+                        overridePath = action.bindings[i].overridePath,
+                        overrideProcessors = invert ? (string.IsNullOrEmpty(action.bindings[i].processors) ? "" : action.bindings[i].processors + ",") + "invertVector2" : null
                     });
                 }
             }
@@ -128,15 +132,17 @@ namespace MyMonsterMod
                 // second read would return the already swapped path.
                 string pathA = action.bindings[indexA].effectivePath;
                 string pathB = action.bindings[indexB].effectivePath;
+                savedOverridePaths[indexA] = action.bindings[indexA].overridePath;
+                savedOverridePaths[indexB] = action.bindings[indexB].overridePath;
                 action.ApplyBindingOverride(indexA, new InputBinding { overridePath = pathB });
                 action.ApplyBindingOverride(indexB, new InputBinding { overridePath = pathA });
             }
             else
             {
-                // Removing the override brings back the default path or a rebind made elsewhere,
-                // instead of swapping a second time.
-                action.RemoveBindingOverride(indexA);
-                action.RemoveBindingOverride(indexB);
+                // Putting back the saved override brings back the default path or a rebind made
+                // elsewhere, instead of swapping a second time.
+                action.ApplyBindingOverride(indexA, new InputBinding { overridePath = savedOverridePaths[indexA] });
+                action.ApplyBindingOverride(indexB, new InputBinding { overridePath = savedOverridePaths[indexB] });
             }
         }
     }

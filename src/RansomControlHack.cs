@@ -3,7 +3,7 @@
  * System. SetInverted records the requested state and adds the invertVector2 processor to the
  * plain bindings of the look action and the Move action. It also swaps the paths of opposite
  * composite parts of Move, such as up with down. Turning inversion off clears the processor and
- * removes the part overrides.
+ * puts back the parts' own overrides, so a player's rebind stays.
  */
 using UnityEngine;
 using GameNetcodeStuff;
@@ -17,18 +17,22 @@ namespace MyMonsterMod
         /// <summary>
         /// SetInverted compares the request against this field, so repeated calls with the same
         /// value do nothing. This also keeps the composite swap from being applied on top of an
-        /// existing swap.
+        /// existing swap. It is recorded only once the bindings have changed.
         /// </summary>
         private bool inverted = false;
+
+        /// <summary>The composite parts' override paths from before the swap (a rebind, or null).</summary>
+        private readonly Dictionary<int, string> savedOverridePaths = new Dictionary<int, string>();
 
         public void SetInverted(bool value)
         {
             if (this.inverted == value) return;
-            this.inverted = value;
 
             PlayerControllerB localPlayer = GameNetworkManager.Instance?.localPlayerController;
-            // Leaves the bindings untouched when there is no local player or action set yet.
+            // Leaves the bindings and the state untouched when there is no local player or action
+            // set yet, so a later call tries again.
             if (localPlayer == null || localPlayer.playerActions == null) return;
+            this.inverted = value;
 
             // Move is looked up by name in InputSystem.actions, while Look comes from the player's
             // own action set.
@@ -43,8 +47,9 @@ namespace MyMonsterMod
         }
 
         /// <summary>
-        /// Skips composite heads and their parts, and overrides only standalone bindings. The
-        /// invertVector2 processor negates both axes of the Vector2 value.
+        /// Skips composite heads and their parts, and overrides only standalone bindings, keeping
+        /// their override path. The invertVector2 processor, added after the binding's own
+        /// processors, negates both axes of the Vector2 value; null clears the override again.
         /// </summary>
         private void InvertSimpleBindings(InputAction action, bool invert)
         {
@@ -55,7 +60,8 @@ namespace MyMonsterMod
                 {
                     action.ApplyBindingOverride(i, new InputBinding
                     {
-                        overrideProcessors = invert ? "invertVector2" : ""
+                        overridePath = binding.overridePath,
+                        overrideProcessors = invert ? (string.IsNullOrEmpty(binding.processors) ? "" : binding.processors + ",") + "invertVector2" : null
                     });
                 }
             }
@@ -100,8 +106,8 @@ namespace MyMonsterMod
 
         /// <summary>
         /// Both effective paths are read before either override is applied, so the second override
-        /// still receives the first binding's original path. Turning inversion off removes the
-        /// overrides from both indices.
+        /// still receives the first binding's original path. Turning inversion off puts back the
+        /// override paths both indices had before.
         /// </summary>
         private void SwapOrReset(InputAction action, int indexA, int indexB, bool invert)
         {
@@ -109,14 +115,16 @@ namespace MyMonsterMod
             {
                 string origA = action.bindings[indexA].effectivePath;
                 string origB = action.bindings[indexB].effectivePath;
+                savedOverridePaths[indexA] = action.bindings[indexA].overridePath;
+                savedOverridePaths[indexB] = action.bindings[indexB].overridePath;
 
                 action.ApplyBindingOverride(indexA, new InputBinding { overridePath = origB });
                 action.ApplyBindingOverride(indexB, new InputBinding { overridePath = origA });
             }
             else
             {
-                action.RemoveBindingOverride(indexA);
-                action.RemoveBindingOverride(indexB);
+                action.ApplyBindingOverride(indexA, new InputBinding { overridePath = savedOverridePaths[indexA] });
+                action.ApplyBindingOverride(indexB, new InputBinding { overridePath = savedOverridePaths[indexB] });
             }
         }
     }

@@ -94,6 +94,7 @@ namespace UnityEngine.InputSystem
         public string name { get; set; }
         public string path { get; set; }
         public string overridePath { get; set; }
+        public string processors { get; set; }
         public string overrideProcessors { get; set; }
         public bool isComposite { get; set; }
         public bool isPartOfComposite { get; set; }
@@ -120,8 +121,6 @@ namespace UnityEngine.InputSystem
             binding.overrideProcessors = bindingOverride.overrideProcessors;
             bindingList[bindingIndex] = binding;
         }
-
-        public void RemoveBindingOverride(int bindingIndex) => ApplyBindingOverride(bindingIndex, new InputBinding());
     }
 
     public class InputActionAsset

@@ -73,11 +73,13 @@ namespace Ransom.Tests
         public void ControlHackSwapsMovementInvertsLookKeepsStaminaFullAndIsUndoneWhenTheShipLeaves()
         {
             using var game = new TestGame(TestGame.Summon + "[Modifiers]\nControlHack = On\n");
+            game.Host.Move.ApplyBindingOverride(1, new InputBinding { overridePath = "<Keyboard>/upArrow" });
+            game.Host.Move.ApplyBindingOverride(5, new InputBinding { overridePath = "<Gamepad>/rightStick" });
             string[] own = Paths(game.Host.Move);
             InputAction look = game.Host.Player.playerActions.Movement.Look;
             game.Infect();
 
-            Assert.Equal(new[] { "2DVector", "<Keyboard>/s", "<Keyboard>/w", "<Keyboard>/d", "<Keyboard>/a", "<Gamepad>/leftStick" }, Paths(game.Host.Move));
+            Assert.Equal(new[] { "2DVector", "<Keyboard>/s", "<Keyboard>/upArrow", "<Keyboard>/d", "<Keyboard>/a", "<Gamepad>/rightStick" }, Paths(game.Host.Move));
             Assert.Equal("invertVector2", game.Host.Move.bindings[5].overrideProcessors);
             Assert.Equal("invertVector2", look.bindings[0].overrideProcessors);
             game.Host.Player.sprintMeter = 0.2f;
@@ -87,7 +89,22 @@ namespace Ransom.Tests
             game.Run("leave", "wait 0.02");
             Assert.False(TestGame.Find<RansomInfection>().IsInfectionActive);
             Assert.Equal(own, Paths(game.Host.Move));
-            Assert.Equal("", look.bindings[0].overrideProcessors);
+            Assert.Null(look.bindings[0].overrideProcessors);
+        }
+
+        [Fact]
+        public void ControlHackAskedForBeforeThePlayerExistsIsAppliedByTheNextCall()
+        {
+            using var game = new TestGame();
+            game.Run("scene SampleScene");
+            RansomControlHack hack = TestGame.Find<RansomControlHack>();
+            GameNetworkManager.Instance.localPlayerController = null;
+            hack.SetInverted(true);
+            Assert.Equal("<Keyboard>/w", game.Host.Move.bindings[1].effectivePath);
+
+            GameNetworkManager.Instance.localPlayerController = game.Host.Player;
+            hack.SetInverted(true);
+            Assert.Equal("<Keyboard>/s", game.Host.Move.bindings[1].effectivePath);
         }
 
         [Fact]
