@@ -122,8 +122,8 @@ namespace MyMonsterMod
         // Only used to detect a *new* moon.
         private string lastPlanetName = null;
         private bool roundActiveForRansom = false;
-        private const float outsideCheckInterval = 3f;
-        private const float shipCheckInterval = 15f;
+        private const float insideFactoryCheckInterval = 3f;
+        private const float outsideFactoryCheckInterval = 15f;
         private float checkTimer = 0f;
 
         // Per-landing threshold hour, resampled in CheckForNewMoon when a
@@ -261,7 +261,7 @@ namespace MyMonsterMod
             if (checkTimer > 0f) return;
 
             bool insideFactory = IsPlayerInsideFactory();
-            checkTimer = insideFactory ? outsideCheckInterval : shipCheckInterval;
+            checkTimer = insideFactory ? insideFactoryCheckInterval : outsideFactoryCheckInterval;
 
             DifficultySettings settings = difficultySettings[currentDifficulty];
 
@@ -430,12 +430,12 @@ namespace MyMonsterMod
             // With gambling off the chance does not change, so turning the mode on later starts
             // from wherever it stopped.
             if (!gamblingModeEnabled) return false;
-            bool certainty = UnityEngine.Random.value < gamblingChance;
+            bool hit = UnityEngine.Random.value < gamblingChance;
             // Example: starting at 0.05, each miss doubles it to 0.1, 0.2, 0.4, 0.8, and then 1.
             // So after five straight misses the next roll is certain. A hit drops it back to 0.01.
             // The chance is static, so it carries across moons.
-            gamblingChance = certainty ? 0.01f : Mathf.Min(1f, gamblingChance * 2f);
-            return certainty;
+            gamblingChance = hit ? 0.01f : Mathf.Min(1f, gamblingChance * 2f);
+            return hit;
         }
 
         // Explodes at the local player's position, through the networking

@@ -35,12 +35,12 @@ namespace MyMonsterMod
         /// Seconds between attack rolls; Update picks this one while the local player is inside the
         /// factory.
         /// </summary>
-        private const float outsideCheckInterval = 3f;
+        private const float insideFactoryCheckInterval = 3f;
         /// <summary>
         /// Seconds between rolls when the player is not inside the factory, so rolls there come
         /// five times less often.
         /// </summary>
-        private const float shipCheckInterval = 15f;
+        private const float outsideFactoryCheckInterval = 15f;
 
         /// <summary>
         /// Counts down in seconds and is set to zero on each new moon, so the first roll comes on
@@ -248,7 +248,7 @@ namespace MyMonsterMod
             bool insideFactory = IsPlayerInsideFactory();
             // The timer is reset before the hour check, so before the threshold hour a roll
             // interval is still used up without effect.
-            checkTimer = insideFactory ? outsideCheckInterval : shipCheckInterval;
+            checkTimer = insideFactory ? insideFactoryCheckInterval : outsideFactoryCheckInterval;
 
             var settings = difficultySettings[currentDifficulty];
 
@@ -395,12 +395,12 @@ namespace MyMonsterMod
 
             // Example: misses take the chance from 0.05 to 0.1, 0.2, 0.4, 0.8 and then 1, after
             // which the next call almost surely hits and resets it to 0.01.
-            bool jumpscareTriggered = Random.value < gamblingChance;
-            if (jumpscareTriggered)
+            bool hit = Random.value < gamblingChance;
+            if (hit)
                 gamblingChance = 0.01f;
             else
                 gamblingChance = Mathf.Min(1f, gamblingChance * 2f);
-            return jumpscareTriggered;
+            return hit;
         }
 
         public static void TriggerGamblingExplosion()
