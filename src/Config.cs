@@ -157,37 +157,37 @@ namespace MyMonsterMod
         }
 
         /// <summary>
-        /// Each preset gives one spawn chance per difficulty tier, and every tier rises from easy
-        /// to daily. Always forces 1.00 on every tier. Any enum value not listed falls through to
+        /// Each preset gives one spawn chance per difficulty tier, and the chances rise from
+        /// VeryEasy to Hardcore. Always forces 1.00 on every tier. Any enum value not listed falls through to
         /// the Default row.
         /// </summary>
         private void ApplySpawnFrequency(SpawnFrequencyPreset preset)
         {
-            float easy, medium, hard, harder, daily;
+            float veryEasy, easy, medium, hard, hardcore;
             switch (preset)
             {
                 case SpawnFrequencyPreset.Always:
-                    easy = 1.00f; medium = 1.00f; hard = 1.00f; harder = 1.00f; daily = 1.00f;
+                    veryEasy = 1.00f; easy = 1.00f; medium = 1.00f; hard = 1.00f; hardcore = 1.00f;
                     break;
                 case SpawnFrequencyPreset.VeryOften:
-                    easy = 0.22f; medium = 0.35f; hard = 0.50f; harder = 0.60f; daily = 0.80f;
+                    veryEasy = 0.22f; easy = 0.35f; medium = 0.50f; hard = 0.60f; hardcore = 0.80f;
                     break;
                 case SpawnFrequencyPreset.Often:
-                    easy = 0.14f; medium = 0.20f; hard = 0.33f; harder = 0.45f; daily = 0.60f;
+                    veryEasy = 0.14f; easy = 0.20f; medium = 0.33f; hard = 0.45f; hardcore = 0.60f;
                     break;
                 case SpawnFrequencyPreset.Rare:
-                    easy = 0.03f; medium = 0.06f; hard = 0.13f; harder = 0.16f; daily = 0.25f;
+                    veryEasy = 0.03f; easy = 0.06f; medium = 0.13f; hard = 0.16f; hardcore = 0.25f;
                     break;
                 case SpawnFrequencyPreset.VeryRare:
-                    easy = 0.01f; medium = 0.04f; hard = 0.07f; harder = 0.10f; daily = 0.15f;
+                    veryEasy = 0.01f; easy = 0.04f; medium = 0.07f; hard = 0.10f; hardcore = 0.15f;
                     break;
                 default: // Default
-                    // For example, Default gives a 0.22 chance on a hard moon, compared with 0.50
+                    // For example, Default gives a 0.22 chance on a Medium moon, compared with 0.50
                     // under VeryOften.
-                    easy = 0.05f; medium = 0.10f; hard = 0.22f; harder = 0.30f; daily = 0.40f;
+                    veryEasy = 0.05f; easy = 0.10f; medium = 0.22f; hard = 0.30f; hardcore = 0.40f;
                     break;
             }
-            RansomSpawner.ApplyRoundChances(easy, medium, hard, harder, daily);
+            RansomSpawner.ApplyRoundChances(veryEasy, easy, medium, hard, hardcore);
         }
 
         /// <summary>

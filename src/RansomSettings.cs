@@ -141,30 +141,30 @@ namespace MyMonsterMod
         }
 
         /// <summary>
-        /// Maps a preset to five values between 0 and 1, one per round slot, and hands them to the
-        /// spawner in a single call. The values rise from round 1 to round 5, except in Guaranteed,
-        /// where all five are 1. Default and any unlisted preset use the default branch, where
-        /// round 3, for example, gets 0.20.
+        /// Maps a preset to five values between 0 and 1, one per difficulty tier, and hands them to
+        /// the spawner in a single call. The values rise from VeryEasy to Hardcore, except in
+        /// Guaranteed, where all five are 1. Default and any unlisted preset use the default
+        /// branch, where Medium, for example, gets 0.20.
         /// </summary>
         private void ApplySpawnFrequency(SpawnFrequencyPreset preset)
         {
-            float round1, round2, round3, round4, round5;
+            float veryEasy, easy, medium, hard, hardcore;
             switch (preset)
             {
                 case SpawnFrequencyPreset.Guaranteed:
-                    round1 = 1f; round2 = 1f; round3 = 1f; round4 = 1f; round5 = 1f; break;
+                    veryEasy = 1f; easy = 1f; medium = 1f; hard = 1f; hardcore = 1f; break;
                 case SpawnFrequencyPreset.VeryOften:
-                    round1 = 0.10f; round2 = 0.20f; round3 = 0.40f; round4 = 0.60f; round5 = 0.80f; break;
+                    veryEasy = 0.10f; easy = 0.20f; medium = 0.40f; hard = 0.60f; hardcore = 0.80f; break;
                 case SpawnFrequencyPreset.Often:
-                    round1 = 0.070f; round2 = 0.15f; round3 = 0.30f; round4 = 0.45f; round5 = 0.60f; break;
+                    veryEasy = 0.070f; easy = 0.15f; medium = 0.30f; hard = 0.45f; hardcore = 0.60f; break;
                 case SpawnFrequencyPreset.Rare:
-                    round1 = 0.03f; round2 = 0.06f; round3 = 0.11f; round4 = 0.14f; round5 = 0.20f; break;
+                    veryEasy = 0.03f; easy = 0.06f; medium = 0.11f; hard = 0.14f; hardcore = 0.20f; break;
                 case SpawnFrequencyPreset.VeryRare:
-                    round1 = 0.01f; round2 = 0.04f; round3 = 0.08f; round4 = 0.12f; round5 = 0.15f; break;
+                    veryEasy = 0.01f; easy = 0.04f; medium = 0.08f; hard = 0.12f; hardcore = 0.15f; break;
                 default: // Default
-                    round1 = 0.05f; round2 = 0.10f; round3 = 0.20f; round4 = 0.30f; round5 = 0.40f; break;
+                    veryEasy = 0.05f; easy = 0.10f; medium = 0.20f; hard = 0.30f; hardcore = 0.40f; break;
             }
-            RansomSpawner.ApplyRoundChances(round1, round2, round3, round4, round5);
+            RansomSpawner.ApplyRoundChances(veryEasy, easy, medium, hard, hardcore);
         }
 
         /// <summary>
@@ -219,26 +219,26 @@ namespace MyMonsterMod
         }
 
         /// <summary>
-        /// Angry has the shortest duration and the highest chance (2.10, 0.07), and Kind has the
-        /// longest and the lowest (4.00, 0.01). Gambling adds 0.5 to the duration only, so Angry
+        /// Angry has the shortest cooldown and the highest chance (2.10, 0.07), and Kind has the
+        /// longest and the lowest (4.00, 0.01). Gambling adds 0.5 to the cooldown only, so Angry
         /// becomes 2.60; the chance is passed on unchanged.
         /// </summary>
         private void ApplyAggressiveness(AggressivenessPreset preset)
         {
-            float roundDur;
+            float cooldown;
             float chance;
             switch (preset)
             {
                 case AggressivenessPreset.Angry:
-                    roundDur = 2.10f; chance = 0.07f; break;
+                    cooldown = 2.10f; chance = 0.07f; break;
                 case AggressivenessPreset.Kind:
-                    roundDur = 4.00f; chance = 0.01f; break;
+                    cooldown = 4.00f; chance = 0.01f; break;
                 default:
-                    roundDur = 3.00f; chance = 0.04f; break;
+                    cooldown = 3.00f; chance = 0.04f; break;
             }
             if (RansomSpawner.gamblingModeEnabled)
-                roundDur += 0.5f;
-            RansomSpawner.ApplyAggressiveness(chance, roundDur);
+                cooldown += 0.5f;
+            RansomSpawner.ApplyAggressiveness(chance, cooldown);
         }
 
         /// <summary>
