@@ -573,13 +573,13 @@ namespace MyMonsterMod
 
             // The key toggle is registered alongside the moons, and its value is read once here.
             // There is no SettingChanged handler for it.
-            var debugParentListener = config.Bind(
+            var spawnRansom = config.Bind(
                 "Dev Tools",
                 "SpawnRansom",
                 SpawnRansomPreset.Off,
                 "When enabled, you can summon Ransom at any time by pressing J. Handy for seeing how Ransom works or testing your settings.");
-            LethalConfigManager.AddConfigItem(new EnumDropDownConfigItem<SpawnRansomPreset>(debugParentListener));
-            RansomJumpscare.debugSpawnKeyEnabled = debugParentListener.Value == SpawnRansomPreset.On;
+            LethalConfigManager.AddConfigItem(new EnumDropDownConfigItem<SpawnRansomPreset>(spawnRansom));
+            RansomJumpscare.debugSpawnKeyEnabled = spawnRansom.Value == SpawnRansomPreset.On;
 
             moonConfigsRegistered = true;
             Plugin.Log.LogInfo($"Ransom: registered {items.Count} moon difficulty settings");
