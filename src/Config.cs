@@ -541,11 +541,9 @@ namespace MyMonsterMod
                 // Mod default for this moon.
                 RansomSpawner.Difficulty modDefault = RansomSpawner.GetDefaultDifficultyFor(normalized);
 
-                string configKey = normalized;
-
                 var entry = config.Bind(
                     "Moon Difficulties",
-                    configKey,
+                    normalized,
                     modDefault,
                     $"Configure the difficulty level for {normalized}. The higher the difficulty, the higher the chance that Ransom will spawn during the game on this moon. If you want Ransom to never appear on this moon, set this to Safe. If you want Ransom to always appear on this moon, set this to Guaranteed.");
 

@@ -36,21 +36,11 @@ namespace MyMonsterMod
             InputAction moveAction = InputSystem.actions.FindAction("Move");
             InputAction lookAction = player.playerActions.Movement.Look;
 
-            for (int i = 0; i < moveAction.bindings.Count; i++)
-            {
-                InputBinding issueBindingTemp = moveAction.bindings[i];
-            }
-
             // Simple bindings get a processor and composite parts get swapped paths, so both kinds
             // of movement device end up reversed.
             InvertSimpleBindings(lookAction, value);
             InvertSimpleBindings(moveAction, value);
             InvertMoveComposite(moveAction, value);
-
-            for (int i = 0; i < moveAction.bindings.Count; i++)
-            {
-                InputBinding issueBindingTemp = moveAction.bindings[i];
-            }
         }
 
         /// <summary>

@@ -134,9 +134,7 @@ namespace MyMonsterMod
             float outsideY = Mathf.Max(qy, 0.0f);
             float outsideDistance = Mathf.Sqrt(outsideX * outsideX + outsideY * outsideY);
             float insideDistance = Mathf.Min(Mathf.Max(qx, qy), 0.0f);
-            float signedDistance = outsideDistance + insideDistance - r;
-
-            return signedDistance;
+            return outsideDistance + insideDistance - r;
         }
 
         private void Regenerate()

@@ -318,8 +318,7 @@ namespace MyMonsterMod
 
             // Log the moon, its difficulty and the round chance actually used
             // by the roll just below (including eclipse's bonus).
-            float chancePercent = roundChance * 100f;
-            Plugin.Log.LogInfo($"{planetName} ({currentDifficulty}) {chancePercent:0}%");
+            Plugin.Log.LogInfo($"{planetName} ({currentDifficulty}) {roundChance * 100f:0}%");
             // Rolled once per landing. A miss leaves this moon quiet until lastPlanetName changes
             // again.
             roundActiveForRansom = UnityEngine.Random.value < roundChance;
