@@ -146,7 +146,7 @@ namespace MyMonsterMod
             {
                 if (UnityEngine.Random.value < density)
                 {
-                    float v = UnityEngine.Random.Range(absoluteRansomDuration, 1.0f);
+                    float v = UnityEngine.Random.Range(0.25f, 1.0f);
                     pixels[i] = new Color(v, 0, 0, speckAlpha);
                 }
                 else
@@ -397,7 +397,7 @@ namespace MyMonsterMod
             timer = phase4Duration;
             baseBackgroundColor = new Color(0.5f, 0, 0, 1);
             backgroundOverlay.color = baseBackgroundColor;
-            SetNoise(true, 0.8f, absoluteRansomDelay);
+            SetNoise(true, 0.8f, 0.4f);
             showingSprite3 = true;
             animTimer = animInterval;
             faceImage.sprite = sprite3;
@@ -425,7 +425,7 @@ namespace MyMonsterMod
             faceImage.rectTransform.rotation = Quaternion.identity;
             baseBackgroundColor = new Color(0.5f, 0, 0, 1);
             backgroundOverlay.color = baseBackgroundColor;
-            SetNoise(true, 0.8f, absoluteRansomDelay);
+            SetNoise(true, 0.8f, 0.4f);
             showingSprite3 = true;
             animTimer = animInterval;
             faceImage.sprite = sprite3;
