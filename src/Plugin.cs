@@ -19,7 +19,7 @@ namespace MyMonsterMod
         void Awake()
         {
             Log = Logger;
-            Log.LogInfo($"Ransom mod loaded.");
+            Log.LogInfo("Ransom mod loaded.");
             ConfigFileInstance = Config;
             RansomConfig.Setup(Config);
             

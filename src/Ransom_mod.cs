@@ -66,7 +66,6 @@ namespace MyMonsterMod
         private Texture2D noiseTexture;
         private const int noiseTexW = 192;
         private const int noiseTexH = 108;
-        private Color32[] noisePixels;
         private float noiseSpeckAlpha = 1f;
         private bool noiseActive = false;
         private float noiseDensity = 0f;
