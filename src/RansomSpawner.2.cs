@@ -172,8 +172,8 @@ namespace MyMonsterMod
         // except Safe.
         public static void ApplyAggressiveness(float chance, float cooldownMinutes)
         {
-            // Safe is left out, so it keeps its starting 0.03 chance and 3-minute cooldown. It
-            // never rolls anyway, because Update returns early on Safe.
+            // Safe is left out: it has no entry in difficultySettings, and it never rolls anyway,
+            // because Update returns early on Safe.
             foreach (Difficulty d in new[] { Difficulty.Guaranteed, Difficulty.VeryEasy, Difficulty.Easy, Difficulty.Medium, Difficulty.Hard, Difficulty.Hardcore })
             {
                 DifficultySettings s = difficultySettings[d];
